@@ -15,7 +15,7 @@ public class CheatsManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Never called by the shown Update, so these keys do nothing as things are.
+    /// Called by Update every frame.
     /// </summary>
     void HandleCheats()
     {
@@ -35,5 +35,6 @@ public class CheatsManager : MonoBehaviour
     
     void Update () 
     {
+        HandleCheats();
     }
 }

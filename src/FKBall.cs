@@ -269,7 +269,7 @@ public class FKBall : MonoBehaviour
                 LevelRoot.Instance.BroadcastMessage("OnMissed");
                 break;
             case BallCommentType.missWideLeft:
-                speaker.SendMessage("badKicksLeft", 2);
+                speaker.SendMessage("PlayBadKicksLeft", 2);
                 LevelRoot.Instance.BroadcastMessage("OnMissed");
                 break;
             case BallCommentType.missWideRight:
@@ -382,7 +382,7 @@ public class FKBall : MonoBehaviour
 
     void FixedUpdate() 
     {
-        if(gameManager.GameState == FKGameManager.GameStates.Idle)
+        if(gameManager.GameState == FKGameManager.GameStates.WaitStart)
             return;
         
         float now = TimeManager.Instance.MasterSource.TotalTime;

@@ -361,7 +361,7 @@ public class FKSoundsManager : MonoBehaviour
 		}
 		
 		// if its not playing
-		if(gameManager.GameState == FKGameManager.FKGameState.STATE_IDLE) return;
+		if(gameManager.GameState == FKGameManager.GameStates.WaitStart) return;
 		
 		// play the laoudspeaker at regular intervals
 		
