@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using pumpkin.display;
+using pumpkin.swf;
 using UnityEngine;
 
 /// <summary>
@@ -58,11 +60,102 @@ public sealed class Play : IDisposable
             Host.Hold(turn > 0 ? "right" : "left", Mathf.Abs(turn) / 37.5f);
     }
 
-    /// <summary>Holds space to charge, releases it to kick, and waits for the shot to end.</summary>
-    public void Kick(float hold = 0.45f, float wait = 5f)
+    /// <summary>Whether an object of that name is on the stage with it and all its parents visible.</summary>
+    public static bool Visible(string name)
+    {
+        return Visible(MovieClipOverlayCameraBehaviour.instance.stage, name);
+    }
+
+    static bool Visible(DisplayObjectContainer container, string name)
+    {
+        for (int i = 0; i < container.numChildren; ++i)
+        {
+            DisplayObject child = container.getChildAt<DisplayObject>(i);
+            if (child.visible && (child.name == name || child is DisplayObjectContainer inner && Visible(inner, name)))
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>Runs frames until the condition holds, at most the given seconds.</summary>
+    public void WaitUntil(Func<bool> condition, float seconds = 10f)
+    {
+        for (int i = 0; i < seconds * 50 && !condition(); ++i)
+            Host.Wait(0.02f);
+    }
+
+    /// <summary>The target the level shows, found by its place above the pitch.</summary>
+    public static FKTarget Target
+    {
+        get
+        {
+            foreach (string shape in new[] { "VerDouble", "VerSingle", "HorDouble", "Cube" })
+            {
+                GameObject target = GameObject.Find("Target" + shape);
+                if (target.transform.position.y > 0f)
+                    return target.GetComponent<FKTarget>();
+            }
+            return null;
+        }
+    }
+
+    /// <summary>Turns the aim toward a point, as the angle from the line to the door.</summary>
+    public void AimAt(Vector3 point)
+    {
+        Vector3 spot = Ball.transform.position;
+        float toDoor = Mathf.Atan2(Scene.DoorPosition.x - spot.x, Scene.DoorPosition.z - spot.z) * Mathf.Rad2Deg;
+        float toPoint = Mathf.Atan2(point.x - spot.x, point.z - spot.z) * Mathf.Rad2Deg;
+        float angle = toPoint - toDoor;
+        Aim(angle > 180f ? angle - 360f : angle < -180f ? angle + 360f : angle);
+    }
+
+    /// <summary>What the last Shoot hit.</summary>
+    public FKBall.HitTypes LastHit;
+
+    /// <summary>
+    /// Kicks and follows the ball; returns where it crossed the goal line (or its last place), and
+    /// waits until the next shot can be aimed or the game is over.
+    /// </summary>
+    public Vector3 Shoot(float hold)
     {
         Host.Hold("space", hold);
-        Host.Wait(wait);
+        Vector3 crossing = Ball.transform.position;
+        for (int i = 0; i < 250 && Ball.transform.position.x > Scene.DoorPosition.x + 0.3f; ++i)
+        {
+            crossing = Ball.transform.position;
+            Host.Wait(0.02f);
+        }
+        Host.Wait(0.1f);
+        LastHit = Ball.GetComponent<FKBall>().HitType;
+        WaitUntil(() => Game.GameState == FKGameManager.GameStates.PrepareShot || Game.GameOverType != FKGameManager.GameOverTypes.None, 12f);
+        return crossing;
+    }
+
+    /// <summary>
+    /// Hits the shown target (or a point above it) as a player would: aims at it, kicks, and after
+    /// each miss of the target in the goal corrects the aim and charge by where the ball crossed.
+    /// </summary>
+    public bool Hit(float height = 0f, int tries = 8)
+    {
+        FKTarget target = Target;
+        Vector3 goal = target.transform.position + Vector3.up * height;
+        Vector3 aim = goal;
+        Vector3 spot = Ball.transform.position;
+        float distance = new Vector2(spot.x - Scene.DoorPosition.x, spot.z - Scene.DoorPosition.z).magnitude;
+        // Starts above a bonus, since a ball too high is caught by the back plane and costs nothing.
+        float hold = (distance < 21f ? 0.33f : distance < 26f ? 0.37f : 0.45f) + height * 0.11f;
+        for (int i = 0; i < tries; ++i)
+        {
+            AimAt(aim);
+            string before = Output;
+            Vector3 crossing = Shoot(hold);
+            bool hit = height > 0f ? Output.Length > before.Length && Output.Substring(before.Length).Contains("on bonus hit") : LastHit == FKBall.HitTypes.target;
+            if (hit)
+                return true;
+            aim.z -= crossing.z - goal.z;
+            hold += Mathf.Clamp((goal.y - crossing.y) / 20f, -0.05f, 0.05f);
+        }
+        return false;
     }
 
     public void Dispose()

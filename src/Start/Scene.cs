@@ -59,8 +59,8 @@ public static class Scene
         BuildSpots(root);
         Make("BonusManager", root, Vector3.zero, "BonusManager").AddComponent<FKBonusManager>();
         BuildDoor(root);
-        BuildTarget(root, FKLevelsManager.LevelSetup.TargetShapes.VerDouble, new Vector3(0.3f, 3.5f, 1.4f), 10);
-        BuildTarget(root, FKLevelsManager.LevelSetup.TargetShapes.VerSingle, new Vector3(0.3f, 3.5f, 1f), 8);
+        BuildTarget(root, FKLevelsManager.LevelSetup.TargetShapes.VerDouble, new Vector3(0.3f, 3f, 1.4f), 10);
+        BuildTarget(root, FKLevelsManager.LevelSetup.TargetShapes.VerSingle, new Vector3(0.3f, 3f, 1f), 8);
         BuildTarget(root, FKLevelsManager.LevelSetup.TargetShapes.HorDouble, new Vector3(0.3f, 1.4f, 3f), 10);
         BuildTarget(root, FKLevelsManager.LevelSetup.TargetShapes.Cube, new Vector3(1.2f, 1.2f, 1.2f), 8);
         BuildBonus(root, "BonusTime", FKBonusManager.BonusTypes.Time);
@@ -163,9 +163,9 @@ public static class Scene
     {
         GameObject levels = Make("LevelsManager", root, Vector3.zero, "LevelsManager");
         FKLevelsManager manager = levels.AddComponent<FKLevelsManager>();
-        manager.veryClosePositions = Spots(levels, "VeryClose", 14f, 3f);
-        manager.closePositions = Spots(levels, "Close", 18f, 4f);
-        manager.midPositions = Spots(levels, "Mid", 23f, 5f);
+        manager.veryClosePositions = Spots(levels, "VeryClose", 14f, 6f);
+        manager.closePositions = Spots(levels, "Close", 18f, 6f);
+        manager.midPositions = Spots(levels, "Mid", 23f, 6f);
         manager.farPositions = Spots(levels, "Far", 29f, 6f);
         manager.veryFarPosition = Spots(levels, "VeryFar", 34f, 6f);
     }
@@ -194,7 +194,7 @@ public static class Scene
             flag.AddComponent<FlagAnim>();
         }
         GameObject backPlane = Make("BackTargetPlane", door, new Vector3(-0.3f, 8.5f, 0f));
-        Collide<BoxCollider>(backPlane, true, targetsLayer).size = new Vector3(0.1f, 11f, 6.1f);
+        Collide<BoxCollider>(backPlane, true, targetsLayer).size = new Vector3(0.1f, 11f, 5.8f);
         backPlane.AddComponent<FKTarget>().targetShape = FKLevelsManager.LevelSetup.TargetShapes.BackPlane;
     }
 
@@ -211,18 +211,18 @@ public static class Scene
         FKTarget script = target.AddComponent<FKTarget>();
         script.targetShape = shape;
         script.pieces = pieces;
-        script.bonusAnchor = Make("Anchor", target, new Vector3(0f, size.y * 0.5f + 1f, 0f)).transform;
+        script.bonusAnchor = Make("Anchor", target, new Vector3(0f, size.y * 0.5f + 0.8f, 0f)).transform;
         script.positions = new Vector3[5];
         for (int i = 0; i < 5; ++i)
         {
-            script.positions[i] = DoorPosition + new Vector3(0.3f, 6.5f, (i - 2) * 1f);
+            script.positions[i] = DoorPosition + new Vector3(0.3f, 5.5f, (i - 2) * 1f);
         }
     }
 
     static void BuildBonus(GameObject root, string name, FKBonusManager.BonusTypes type)
     {
         GameObject bonus = Make(name, root, Vector3.zero);
-        Collide<SphereCollider>(bonus, true, targetsLayer).radius = 0.7f;
+        Collide<SphereCollider>(bonus, true, targetsLayer).radius = 0.6f;
         GameObject gfx = Make("Gfx", bonus, Vector3.zero);
         gfx.AddComponent<Renderer>();
         FKBonus script = bonus.AddComponent<FKBonus>();
