@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +14,7 @@ public class SoundsManager : MonoBehaviour
     protected bool soundsActive = true;
     protected bool musicActive = true;
     protected AudioSource musicSource;
+    protected List<AudioSource> musicSources = new List<AudioSource>();
 
     /// <summary>
     /// Made on first use, on an object of its own.
@@ -36,7 +38,8 @@ public class SoundsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Turning music off stops the music source; turning it on plays musicClip on it again.
+    /// Turning music off stops every source given to PlayMusicSource (the intro may still loop on
+    /// one while the crowd plays on another); turning it on plays musicClip on the latest again.
     /// </summary>
     public bool MusicActive
     {
@@ -44,18 +47,20 @@ public class SoundsManager : MonoBehaviour
         set
         {
             musicActive = value;
-            if (musicSource == null)
+            if (!musicActive)
             {
-                return;
+                foreach (AudioSource source in musicSources)
+                {
+                    if (source != null)
+                    {
+                        source.Stop();
+                    }
+                }
             }
-            if (musicActive)
+            else if (musicSource != null)
             {
                 musicSource.clip = musicClip;
                 musicSource.Play();
-            }
-            else
-            {
-                musicSource.Stop();
             }
         }
     }
@@ -71,6 +76,10 @@ public class SoundsManager : MonoBehaviour
     public void PlayMusicSource(AudioSource source)
     {
         musicSource = source;
+        if (!musicSources.Contains(source))
+        {
+            musicSources.Add(source);
+        }
         if (musicActive)
         {
             source.Play();
