@@ -11,7 +11,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return gameObjectRef; } }
         public Transform transform { get { return gameObjectRef.transform; } }
-        public string tag { get { return gameObjectRef.tag; } set { gameObjectRef.tag = value; } }
 
         public override string name { get { return gameObjectRef.name; } set { gameObjectRef.name = value; } }
 

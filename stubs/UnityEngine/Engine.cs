@@ -24,7 +24,6 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroys.Clear();
             Time.time = 0f;
-            Time.frameCount = 0;
             Input.Clear();
             Physics.Clear();
             ExceptionCount = 0;
@@ -57,7 +56,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.time += Time.deltaTime;
-            Time.frameCount++;
             foreach (MonoBehaviour mb in Behaviours())
                 if (!mb.started)
                 {

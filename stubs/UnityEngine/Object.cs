@@ -30,14 +30,10 @@ namespace UnityEngine
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        /// <summary>A copy of the GameObject (or the GameObject of a component), its children and components.</summary>
+        /// <summary>A copy of the GameObject, its children and components.</summary>
         public static Object Instantiate(Object original)
         {
-            if (original is GameObject go)
-                return go.Clone(null);
-            if (original is Component c)
-                return c.gameObject.Clone(null).GetComponent(c.GetType());
-            throw new ArgumentException("Instantiate: cannot copy " + original);
+            return ((GameObject)original).Clone(null);
         }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }

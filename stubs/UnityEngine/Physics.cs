@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Impulse }
 
     [Flags]
     public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
@@ -29,16 +29,10 @@ namespace UnityEngine
             set { transform.position = value; }
         }
 
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (mode == ForceMode.Impulse)
                 velocity += force / mass;
-            else if (mode == ForceMode.VelocityChange)
-                velocity += force;
-            else if (mode == ForceMode.Acceleration)
-                accumulatedForce += force * mass;
             else
                 accumulatedForce += force;
         }
@@ -157,13 +151,11 @@ namespace UnityEngine
         public Collider collider { get; set; }
         public Vector3 point { get; set; }
         public float distance { get; set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
     }
 
     public static class LayerMask

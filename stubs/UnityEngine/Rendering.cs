@@ -23,11 +23,6 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 
-        public Color GetColor(string propertyName)
-        {
-            return colors.TryGetValue(propertyName, out Color c) ? c : new Color(0, 0, 0, 0);
-        }
-
         public void SetMatrix(string propertyName, Matrix4x4 matrix) { matrices[propertyName] = matrix; }
 
         /// <summary>An unset matrix reads as the identity.</summary>
@@ -47,7 +42,6 @@ namespace UnityEngine
         public Material material
         {
             get { return materialRef ?? (materialRef = new Material { name = gameObject.name }); }
-            set { materialRef = value; }
         }
 
         internal override Component CloneFor(GameObject owner)
@@ -65,7 +59,5 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }
-
-        public void Stop() { isPlaying = false; }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float deltaTime { get { return 0.02f; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public enum KeyCode { None, Space, P, LeftArrow, RightArrow, Alpha1, Alpha2, Alpha3 }
@@ -157,8 +156,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-
-        public static void LogWarning(object message) { Console.WriteLine(message); }
 
         public static void LogError(object message) { Console.Error.WriteLine("error: " + message); }
 

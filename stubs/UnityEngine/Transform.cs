@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine's Transform: parent and children, local and world placement.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentRef;
@@ -65,8 +64,6 @@ namespace UnityEngine
             return current;
         }
 
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-
         public Vector3 lossyScale
         {
             get { return parentRef == null ? localScale : Vector3.Scale(parentRef.lossyScale, localScale); }
@@ -85,8 +82,6 @@ namespace UnityEngine
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -106,7 +101,5 @@ namespace UnityEngine
             if (dir.sqrMagnitude > 0f)
                 rotation = Quaternion.LookRotation(dir);
         }
-
-        public void LookAt(Transform target) { LookAt(target.position); }
     }
 }
