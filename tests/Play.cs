@@ -147,9 +147,9 @@ public sealed class Play : IDisposable
         for (int i = 0; i < tries; ++i)
         {
             AimAt(aim);
-            string before = Output;
+            int heard = Output.Length;
             Vector3 crossing = Shoot(hold);
-            bool hit = height > 0f ? Output.Length > before.Length && Output.Substring(before.Length).Contains("on bonus hit") : LastHit == FKBall.HitTypes.target;
+            bool hit = height > 0f ? Output.IndexOf("on bonus hit", heard, StringComparison.Ordinal) >= 0 : LastHit == FKBall.HitTypes.target;
             if (hit)
                 return true;
             aim.z -= crossing.z - goal.z;
