@@ -7,7 +7,7 @@ public class TimeSource
 {
     protected float totalTime;
     protected float deltaTime;
-    protected bool paused;
+    protected int pauseCount;
     protected float timeMultiplier = 1f;
 
     public float TotalTime
@@ -22,7 +22,7 @@ public class TimeSource
 
     public bool IsPaused
     {
-        get { return paused; }
+        get { return pauseCount > 0; }
     }
 
     public float TimeMultiplier
@@ -32,29 +32,28 @@ public class TimeSource
     }
 
     /// <summary>
-    /// The level is told with OnPause only when the source was running.
+    /// Pauses are counted: the level is told with OnPause when the count leaves 0 and with
+    /// OnResume when it comes back to 0. A Resume with nothing paused does nothing.
     /// </summary>
     public void Pause()
     {
-        if (!paused)
+        if (pauseCount++ == 0)
         {
-            paused = true;
             LevelRoot.Instance.BroadcastMessage("OnPause", SendMessageOptions.DontRequireReceiver);
         }
     }
 
     public void Resume()
     {
-        if (paused)
+        if (pauseCount > 0 && --pauseCount == 0)
         {
-            paused = false;
             LevelRoot.Instance.BroadcastMessage("OnResume", SendMessageOptions.DontRequireReceiver);
         }
     }
 
     public void Tick(float engineDeltaTime)
     {
-        deltaTime = paused ? 0f : engineDeltaTime * timeMultiplier;
+        deltaTime = IsPaused ? 0f : engineDeltaTime * timeMultiplier;
         totalTime += deltaTime;
     }
 }

@@ -48,7 +48,7 @@ public class GameClassesTests
     }
 
     [Fact]
-    public void PausedMasterSourceKeepsTotalTimeAndTellsTheLevelOnce()
+    public void CountedPausesKeepTotalTimeAndTellTheLevelOnce()
     {
         PauseListener listener = MakeLevel();
         TimeSource master = TimeManager.Instance.MasterSource;
@@ -63,10 +63,17 @@ public class GameClassesTests
         Assert.Equal(0.01f, master.TotalTime, 5);
         Assert.Equal(1, listener.pauses);
         master.Resume();
+        Engine.Frame();
+        Assert.True(master.IsPaused);
+        Assert.Equal(0, listener.resumes);
+        Assert.Equal(0.01f, master.TotalTime, 5);
+        master.Resume();
         master.Resume();
         Engine.Frame();
         Assert.Equal(1, listener.resumes);
         Assert.Equal(0.02f, master.TotalTime, 5);
+        master.Pause();
+        Assert.Equal(2, listener.pauses);
     }
 
     [Theory]

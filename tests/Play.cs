@@ -60,23 +60,6 @@ public sealed class Play : IDisposable
             Host.Hold(turn > 0 ? "right" : "left", Mathf.Abs(turn) / 37.5f);
     }
 
-    /// <summary>Whether an object of that name is on the stage with it and all its parents visible.</summary>
-    public static bool Visible(string name)
-    {
-        return Visible(MovieClipOverlayCameraBehaviour.instance.stage, name);
-    }
-
-    static bool Visible(DisplayObjectContainer container, string name)
-    {
-        for (int i = 0; i < container.numChildren; ++i)
-        {
-            DisplayObject child = container.getChildAt<DisplayObject>(i);
-            if (child.visible && (child.name == name || child is DisplayObjectContainer inner && Visible(inner, name)))
-                return true;
-        }
-        return false;
-    }
-
     /// <summary>Runs frames until the condition holds, at most the given seconds.</summary>
     public void WaitUntil(Func<bool> condition, float seconds = 10f)
     {

@@ -50,7 +50,7 @@ public class ShotsSessionsTests
             Assert.Equal(FKBall.HitTypes.backPlane, play.LastHit);
             string screen = play.Screen;
             Assert.Contains("tfScore: 100", screen);
-            Assert.DoesNotContain("tfCombo", screen);
+            Assert.Contains("tfCombo:\n", screen);
             Assert.Contains("tfSession: 2/10", screen);
             Assert.True(Play.Game.IsRepeatShot);
             Assert.Equal(3, Play.Game.GetBalls());
@@ -173,7 +173,7 @@ public class ShotsSessionsTests
             Assert.Contains("sound: left30Secs_", play.Output);
             Assert.Contains("tfTime: 00:2", play.Screen);
             play.WaitUntil(() => Play.Game.GameplayTime < 10f, 30f);
-            Assert.True(Play.Visible("tfTimeRed"));
+            Assert.Contains("tfTimeRed: 00:0", play.Screen);
             play.WaitUntil(() => Play.Game.GameOverType != FKGameManager.GameOverTypes.None, 15f);
             play.Host.Wait(0.1f);
             Assert.Equal(FKGameManager.GameOverTypes.Timeout, Play.Game.GameOverType);
@@ -208,8 +208,8 @@ public class ShotsSessionsTests
                 Assert.Contains("tfBallsSavedScore: 0", screen);
                 total = Regex.Match(screen, "tfTotalScore: (\\d+)").Groups[1].Value;
                 Assert.Contains("tfBestScore: " + total, screen);
-                Assert.Equal(!again, Play.Visible("tfRecord"));
-                Assert.False(Play.Visible("mcGoldPlate"));
+                Assert.Equal(!again, screen.Contains("tfRecord:\n"));
+                Assert.DoesNotContain("mcGoldPlate", screen);
                 Assert.Equal(0, Engine.ExceptionCount);
             }
         }
@@ -241,7 +241,7 @@ public class ShotsSessionsTests
             Assert.Contains("tfBallsSavedScore: " + balls * 200, screen);
             Assert.Contains("tfTotalScore: " + total, screen);
             Assert.Contains("tfBestScore: " + total, screen);
-            Assert.True(Play.Visible("tfRecord"));
+            Assert.Contains("tfRecord:\n", screen);
             Assert.Contains("tfUnlockMode: " + unlocked, screen);
             string saved = File.ReadAllText(play.PrefsFile);
             Assert.Contains(unlockKey, saved);

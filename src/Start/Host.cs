@@ -95,9 +95,9 @@ public class Host
             {
                 continue;
             }
-            if (child is TextField field && field.text != "")
+            if (child is TextField field)
             {
-                text.Append(indent).Append(field.name).Append(": ").Append(field.text).Append('\n');
+                text.Append(indent).Append(field.name).Append(field.text == "" ? ":" : ": " + field.text).Append('\n');
             }
             else if (child is MovieClip clip)
             {
