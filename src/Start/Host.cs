@@ -78,7 +78,7 @@ public class Host
         return null;
     }
 
-    /// <summary>What the screen shows: each visible clip with its label or frame, each visible text that isn't empty.</summary>
+    /// <summary>What the screen shows: each visible clip with its label or frame, each visible text field with its text (an empty one by its name alone).</summary>
     public string Show()
     {
         StringBuilder text = new StringBuilder();
