@@ -715,10 +715,16 @@ public class FKGameManager : MonoBehaviour {
 				timeIsRed = false;
 			}
 		}
-		// A timeout while aiming ends play at once; during a shot it waits for HandleNextShot.
+		// A timeout while aiming ends play at once; during a shot it waits for HandleNextShot. As
+		// there, in Infinite mode a timeout after at least 10 shots is a finished game.
 		if(gameOverType == GameOverTypes.Timeout && gameState == GameStates.PrepareShot){
 				Debug.Log("TIME OUT AIMING");
+				if(gameType == GameTypes.Infinite && currentSessionShot >= 10){
+					gameOverType = GameOverTypes.Finished;
+					LevelRoot.Instance.gameObject.BroadcastMessage("OnFinished");
+				} else {
 				LevelRoot.Instance.gameObject.BroadcastMessage("OnTimeout");
+				}
 				gameState = GameStates.HappySad;
 		}
 	}

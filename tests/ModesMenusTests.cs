@@ -48,8 +48,10 @@ public class ModesMenusTests
         }
     }
 
-    [Fact]
-    public void EnduranceGivesHalfAMinutePlusTenAndAHalfAHitAndFinishesAfterTenShots()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void EnduranceGivesHalfAMinutePlusTenAndAHalfAHitAndFinishesAfterTenShots(bool whileAiming)
     {
         using (Play play = new Play(Unlocked))
         {
@@ -73,12 +75,16 @@ public class ModesMenusTests
             }
             Assert.Contains("tfSession: 10\n", play.Screen);
 
-            // The clock runs out while a missed ball is in the air: ten shots make it a finished game.
+            // The clock runs out while a missed ball is in the air, or while aiming: ten shots make it a finished game.
             play.Aim(16f);
             play.Host.Wait(Play.Game.GameplayTime - 1f);
-            play.Shoot(0.45f);
+            if (whileAiming)
+                play.Host.Wait(1.5f);
+            else
+                play.Shoot(0.45f);
             play.WaitUntil(() => Play.Interface.State == FKInterface.RewardPage, 8f);
             Assert.Equal(FKGameManager.GameOverTypes.Finished, Play.Game.GameOverType);
+            Assert.Equal(KickerAnim.State.Happy, GameObject.Find("Kicker").GetComponent<KickerAnim>().FSMState);
             Assert.Equal(FKInterface.RewardPage, Play.Interface.State);
             string screen = play.Screen;
             Assert.Contains("tfLevelLabel: ENDURANCE", screen);
