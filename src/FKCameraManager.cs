@@ -101,8 +101,7 @@ public class FKCameraManager : MonoBehaviour
 
     private void Freeze()
     {
-        // Freeze puts the camera into the slideshow state; there is no separate freeze state here.
-        camFsm.State = (int)CamStates.slideshow;
+        camFsm.State = (int)CamStates.freeze;
     }
 
     private void OnFinished()

@@ -223,13 +223,12 @@ public class FKTarget : MonoBehaviour {
 			pieces.SetActiveRecursively(true);
 			
 			for (int n = 0; n < pieces.transform.childCount; ++n) {
-				Transform child = pieces.transform.GetChild(n);
+				Transform child = piecesRef[n].transform;
 			
 				// if this is the first time we show up, there is no rigidbody attached (Pieces rigidbodies are attached upon collisions)
 				Destroy(child.gameObject.rigidbody);
 				
-				// piecesTransforms is indexed by the number in the child's name, but here it is
-				// read by child order; both must match.
+				// piecesRef and piecesTransforms are both indexed by the number in the child's name.
 				child.localPosition = piecesTransforms[n].position;
 				child.localRotation = piecesTransforms[n].rotation;
 			}
@@ -313,7 +312,7 @@ public class FKTarget : MonoBehaviour {
 		
 		pieces.SetActiveRecursively(true);
 		for (int n = 0; n < pieces.transform.childCount; ++n) {
-			Transform child = pieces.transform.GetChild(n);
+			Transform child = piecesRef[n].transform;
 			
 			Destroy(child.gameObject.rigidbody);
 			child.localPosition = piecesTransforms[n].position;
@@ -443,6 +442,7 @@ public class FKTarget : MonoBehaviour {
 			break;
 			
 		case FKLevelsManager.LevelSetup.TargetShapes.VerSingle:
+		case FKLevelsManager.LevelSetup.TargetShapes.VerMoving:
 			HandleVerMovement();
 			break;
 		}
