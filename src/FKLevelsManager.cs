@@ -296,8 +296,7 @@ public class FKLevelsManager : MonoBehaviour {
             if (windDirection == levelsManager.prevWindIdx)
             {
                 levelsManager.sameWindCount = levelsManager.sameWindCount + 1;
-                // The count is not cleared when the direction changes. Once it reaches 2, any
-                // later repeat is shifted, until an overflow past 6 resets it.
+                // Once the same direction has come up three times in a row, the repeat is shifted.
                 if (levelsManager.sameWindCount >= 2)
                 {
                     // Adds 1 or 2 (the upper bound of the int Range is exclusive). For example, 5
@@ -312,12 +311,15 @@ public class FKLevelsManager : MonoBehaviour {
                     }
                 }
             }
+            else
+            {
+                levelsManager.sameWindCount = 0;
+            }
 
             // choose one speed
-			int windIndex = Random.Range(0, winds.Length);
-			// winds is treated as a two-value list rather than a range, so only one of the two
-			// listed speeds is chosen. For example, {7, 9} yields 7 or 9 and never 8.
-			currentWind = winds[windIndex];
+			// winds is a {min, max} pair, and the +1 makes max reachable. For example, {7, 9}
+			// yields 7, 8 or 9.
+			currentWind = Random.Range(winds[0], winds[1] + 1);
 			
 			// set the launch direction
 			float direction = 1;
