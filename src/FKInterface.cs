@@ -1729,8 +1729,9 @@ public class FKInterface : FiniteStateMachine
 		MovieClip mc = evt.currentTarget as MovieClip;
 		mc.gotoAndStop("end");
 		mc.visible = false;
-		// The text flyer leaves the stage when its animation ends.
+		// The text flyer leaves the stage and the list when its animation ends.
 		stage.removeChild(mc);
+		flyiersList.Remove(mc);
 	}
 	
 	public void CreateComboFlyier(string txt, int combo)
@@ -1754,8 +1755,8 @@ public class FKInterface : FiniteStateMachine
 		MovieClip mc = evt.currentTarget as MovieClip;
 		mc.gotoAndStop("end");
 		mc.visible = false;
-		// The combo flyer is only hidden here. It stays on the stage until the ingame page is
-		// left.
+		// The combo flyer leaves the stage and the list when its animation ends.
+		stage.removeChild(mc);
 		flyiersList.Remove(mc);
 	}
 	
