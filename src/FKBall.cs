@@ -393,9 +393,9 @@ public class FKBall : MonoBehaviour
             // spin.
             rigidbody.AddForceAtPosition(kickForce, transform.TransformPoint(Vector3.forward * -0.05f), ForceMode.Force);
             currentFrameForce++;
-            // Counts from 0 past totFrameToAppyForce, so the force is applied totFrameToAppyForce
-            // + 1 times.
-            if(currentFrameForce > totFrameToAppyForce)
+            // Counts from 0 up to totFrameToAppyForce, so the force is applied totFrameToAppyForce
+            // times.
+            if(currentFrameForce >= totFrameToAppyForce)
                 currentFrameForce = -1;
         }
 

@@ -126,7 +126,7 @@ public sealed class Play : IDisposable
         Vector3 spot = Ball.transform.position;
         float distance = new Vector2(spot.x - Scene.DoorPosition.x, spot.z - Scene.DoorPosition.z).magnitude;
         // Starts above a bonus, since a ball too high is caught by the back plane and costs nothing.
-        float hold = (distance < 21f ? 0.33f : distance < 26f ? 0.37f : 0.45f) + height * 0.11f;
+        float hold = (distance < 21f ? 0.35f : distance < 26f ? 0.39f : 0.5f) + height * 0.11f;
         for (int i = 0; i < tries; ++i)
         {
             AimAt(aim);

@@ -82,7 +82,7 @@ public class ShotsSessionsTests
             float aim = Play.Inputs.CurrentShootAngle;
             string before = play.Output;
 
-            play.Host.Hold("space", 0.45f);
+            play.Host.Hold("space", 0.5f);
             play.WaitUntil(() => play.Screen.Contains(flyer), 4f);
             Assert.Contains("tfText: " + flyer, play.Screen);
             play.Shoot(0f);
