@@ -723,7 +723,7 @@ public class FKGameManager : MonoBehaviour {
 					gameOverType = GameOverTypes.Finished;
 					LevelRoot.Instance.gameObject.BroadcastMessage("OnFinished");
 				} else {
-				LevelRoot.Instance.gameObject.BroadcastMessage("OnTimeout");
+					LevelRoot.Instance.gameObject.BroadcastMessage("OnTimeout");
 				}
 				gameState = GameStates.HappySad;
 		}
