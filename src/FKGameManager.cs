@@ -574,7 +574,7 @@ public class FKGameManager : MonoBehaviour {
 		Vector3 axis = Vector3.Cross(Vector3.up, kickData.shootDir);
 		
 		axis = (Quaternion.Euler(angleXZ, 0f, 0f) * axis);
-		kickData.windForce = axis * (float)windSpeed * (float)invDirection;
+		kickData.windForce = axis * windSpeed * invDirection;
 		lastKickdata = kickData;
 		LevelRoot.Instance.BroadcastMessage("OnKick", kickData);
 	}
@@ -591,7 +591,7 @@ public class FKGameManager : MonoBehaviour {
 			if (gameType != GameTypes.Infinite) {
 				// The halfway check uses integer truncation: 10 shots pause after shot 5, 12 after
 				// shot 6. Returning skips NewShot, so the cutscene flow must start the next shot.
-				if (currentSessionShot == (int)((float)sessionShots.Length * 0.5f)) {
+				if (currentSessionShot == (int)(sessionShots.Length * 0.5f)) {
 					interfaces.CreateTextFlyier ("HALFWAY THROUGH!", 300);
 					LevelRoot.Instance.gameObject.BroadcastMessage ("OnHalfTimeCutScene");
 					speaker.SendMessage ("PlayCeleb");

@@ -88,7 +88,7 @@ public class FKInputs : MonoBehaviour {
 			// Aim turns at up to 37.5 degrees per second and stays within plus or minus 16
 			// degrees.
 			currentShootAngle = currentShootAngle + horizontalInput * deltaTime * 37.5f;
-			currentShootAngle = (float)Mathf.Clamp(currentShootAngle, -16, 16);
+			currentShootAngle = Mathf.Clamp(currentShootAngle, -16, 16);
 		}
 		else{
 			charging = false;

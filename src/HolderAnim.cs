@@ -178,7 +178,7 @@ public class HolderAnim : MonoBehaviour
 				
 				playerAnim.CrossFade("hurryUp");
 				if(playerAnimComp.gameManager.GameState == FKGameManager.GameStates.PrepareShot)
-				((Component)playerAnimComp.speaker).SendMessage("PlayHurryUp");
+				playerAnimComp.speaker.SendMessage("PlayHurryUp");
 				
 			}
 
@@ -262,7 +262,7 @@ public class HolderAnim : MonoBehaviour
 			// stops it from repeating on later frames.
 			if(playerAnim["happy1_holder"].normalizedTime >= delay && clapped == false)
 			{
-				((Component)soundsManager).SendMessage("PlayHighFive");
+				soundsManager.SendMessage("PlayHighFive");
 				clapped = true;
 			}
 			
@@ -308,7 +308,7 @@ public class HolderAnim : MonoBehaviour
 			// previous pose for a frame.
 			playerAnim.Sample();
 			actionTaken = false;
-			((Component)LevelRoot.Instance).BroadcastMessage("ShowFakeBall");
+			LevelRoot.Instance.BroadcastMessage("ShowFakeBall");
 
 		}
 		
@@ -321,7 +321,7 @@ public class HolderAnim : MonoBehaviour
 				actionTaken = true;
 				playerAnimComp.fsm.State = State.Idle;
 
-				((Component)LevelRoot.Instance).BroadcastMessage("FirstBallReady");
+				LevelRoot.Instance.BroadcastMessage("FirstBallReady");
 
 			}
 		}

@@ -167,7 +167,7 @@ public class KickerAnim : MonoBehaviour
 			if (playerAnim["kick"].normalizedTime >= 0.73f && actionTaken == false)
 			{
 				actionTaken = true;
-				((Component)LevelRoot.Instance).BroadcastMessage("OnShoot");
+				LevelRoot.Instance.BroadcastMessage("OnShoot");
 			}
 		}
 		
