@@ -233,8 +233,6 @@ public class CameraStates : MonoBehaviour
         worldTarget = followTarget;
         
         transform.position = worldSource;
-        
-        float factor = TimeManager.Instance.MasterSource.DeltaTime;
         transform.LookAt(worldTarget);
     }
     
@@ -497,7 +495,6 @@ public class CameraStates : MonoBehaviour
     {
         Debug.Log("OnEndCameraEnter");
         endCamFollowSpeed = 8;
-        float dt = TimeManager.Instance.MasterSource.DeltaTime;
     }
     public void OnEndShotCameraExec(float time)
     {
@@ -505,8 +502,6 @@ public class CameraStates : MonoBehaviour
 
         // Glides forward, slowing down from 8 to a stop in 4 seconds.
         endCamFollowSpeed = Mathf.Max(endCamFollowSpeed - dt * 2.0f, 0);
-        float diffHeight = ball.transform.position.y - transform.position.y;
-
         gameObject.transform.position = gameObject.transform.position + gameObject.transform.forward*dt*endCamFollowSpeed;
     }
     public void OnEndShotCameraExit(float time) { }
@@ -522,7 +517,6 @@ public class CameraStates : MonoBehaviour
     
     public void OnHappyCameraExec(float time)
     {
-        float dt = TimeManager.Instance.MasterSource.DeltaTime;
         float totalTime = TimeManager.Instance.MasterSource.TotalTime;
      
         gameObject.transform.position = players.transform.TransformPoint(happySourceOffset);
@@ -553,7 +547,6 @@ public class CameraStates : MonoBehaviour
 
     public void OnHalfTimeCameraExec(float time)
     {
-        float dt = TimeManager.Instance.MasterSource.DeltaTime;
         float totalTime = TimeManager.Instance.MasterSource.TotalTime;
      
         gameObject.transform.position = players.transform.TransformPoint(halfTimeSourceOffset);

@@ -55,8 +55,6 @@ public class FKCameraManager : MonoBehaviour
     
     private void Update()
     {
-        float now = TimeManager.Instance.MasterSource.TotalTime;
-        
     }
     
     private void OnStartCam()

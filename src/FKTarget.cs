@@ -430,9 +430,6 @@ public class FKTarget : MonoBehaviour {
 			ShiftTexture(TimeManager.Instance.MasterSource.DeltaTime);
 		}
 		
-		float time = TimeManager.Instance.MasterSource.TotalTime;
-		float deltaTime = time - startTime;
-		
 		switch (targetShape) {
 		case FKLevelsManager.LevelSetup.TargetShapes.CubeMoving:
 			break;

@@ -91,8 +91,6 @@ public class HolderAnim : MonoBehaviour
 
 	void Start ()
 	{
-		Transform root = transform.Find("ROOT");
-
 		Animation animation = GetComponent<Animation>();
 
 		fsm = new AnimationsFSM(this, animation);

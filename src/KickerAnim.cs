@@ -77,8 +77,6 @@ public class KickerAnim : MonoBehaviour
 	void Start ()
 	{
 
-		Transform root = transform.Find("ROOT");
-	
 		Animation animation = GetComponent<Animation>();
 		
 		fsm = new AnimationsFSM(this, animation);

@@ -14,7 +14,6 @@ public class PlayersManager : MonoBehaviour
 	void OnSetup(FKLevelsManager.LevelSetup levelSetup)
 	{
 		transform.position = levelSetup.StartPosition;
-		Vector3 viewPoint = new Vector3(door.transform.position.x, 0.0f, door.transform.position.z);
 		gameObject.transform.LookAt(door.transform.position);
 
 		// Zeroing y keeps the rotation level, so a door higher or lower than the players does not
