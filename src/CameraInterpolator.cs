@@ -9,9 +9,9 @@ public class CameraInterpolator : MonoBehaviour
     {
         // The height clamp runs every frame, even with no blend active, so the camera never drops
         // below 0.5.
-        Vector3 newPos = base.gameObject.transform.position;
+        Vector3 newPos = gameObject.transform.position;
         newPos.y = Mathf.Clamp(newPos.y, 0.5f, 100);
-        base.gameObject.transform.position = newPos;
+        gameObject.transform.position = newPos;
 
         // A negative lerpTime means no blend is running.
         if (lerpTime < 0)

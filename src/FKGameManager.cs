@@ -16,7 +16,7 @@ public class FKGameManager : MonoBehaviour {
 	protected FKBonusManager.BonusTypes[] bonusTypes;
 	
 	protected bool firstFrame = true;
-	protected FKGameManager.GameTypes gameType;
+	protected GameTypes gameType;
 	protected FKCameraManager cameraManager;
 	protected GameObject door;
 	
@@ -36,7 +36,7 @@ public class FKGameManager : MonoBehaviour {
 	
 	protected float gameplayTime = 0f;
 	
-	protected FKGameManager.GameOverTypes gameOverType;
+	protected GameOverTypes gameOverType;
 	
 	protected float nextBallTime = -1f;
 	
@@ -76,7 +76,7 @@ public class FKGameManager : MonoBehaviour {
 
 	protected bool timeIsRed = false;
 	
-	public FKGameManager.GameStates GameState{
+	public GameStates GameState{
 		get{
 			return gameState;
 		}
@@ -96,7 +96,7 @@ public class FKGameManager : MonoBehaviour {
 			return gameplayTime;
 		}
 	}
-	public FKGameManager.GameTypes GameType{
+	public GameTypes GameType{
 		get{
 			return gameType;
 		}
@@ -110,7 +110,7 @@ public class FKGameManager : MonoBehaviour {
 		}
 	}
 	
-	public FKGameManager.GameOverTypes GameOverType{
+	public GameOverTypes GameOverType{
 		get{
 			return gameOverType;
 		}
@@ -188,7 +188,7 @@ public class FKGameManager : MonoBehaviour {
 		comboCounter++;
 		comboCounter = Mathf.Min(comboCounter, 9);
 		UpdateCombo(comboCounter);
-		if(gameType == FKGameManager.GameTypes.Infinite){
+		if(gameType == GameTypes.Infinite){
 			float timeExtra = 10f;
 			// Infinite mode grants half a second more than the flyer shows; a hit also undoes a
 			// pending Timeout so play continues.
@@ -236,14 +236,14 @@ public class FKGameManager : MonoBehaviour {
 			interfaces.SendMessage("OnBallChanged",ballCount);
 			soundsManager.SendMessage("PlayBonusBall");
 			speaker.SendMessage("PlayExtraBonusBall");
-			if(gameType == FKGameManager.GameTypes.Infinite){
+			if(gameType == GameTypes.Infinite){
 				offset = 446;	
 			}
 			interfaces.CreateTextFlyier("+1 BALL",offset);
 			break;
 		case FKBonusManager.BonusTypes.Time:
 			float timeExtra = 15f;
-			if(gameType == FKGameManager.GameTypes.Infinite){
+			if(gameType == GameTypes.Infinite){
 				timeExtra = 20f;
 			}
 			gameplayTime += timeExtra;
@@ -252,7 +252,7 @@ public class FKGameManager : MonoBehaviour {
 			if(gameOverType == GameOverTypes.Timeout){
 				gameOverType = GameOverTypes.None;
 			}
-			if(gameType == FKGameManager.GameTypes.Infinite){
+			if(gameType == GameTypes.Infinite){
 				offset = 446;	
 			}
 			interfaces.CreateTextFlyier("+" + timeExtra + "sec",offset);
@@ -395,11 +395,11 @@ public class FKGameManager : MonoBehaviour {
 	}
 	
 	private void Freeze(){
-		gameState = FKGameManager.GameStates.WaitStart;
+		gameState = GameStates.WaitStart;
 	}
 
 	private void FirstBallReady(){
-		gameState = FKGameManager.GameStates.PrepareShot;
+		gameState = GameStates.PrepareShot;
 	}
 	
 	private void NewShot(bool repeat){

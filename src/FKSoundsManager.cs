@@ -285,41 +285,41 @@ public class FKSoundsManager : MonoBehaviour
 
 	void Awake()
 	{
-		musicSource = base.gameObject.AddComponent<AudioSource>();
+		musicSource = gameObject.AddComponent<AudioSource>();
 		musicSource.volume = 1f;
 		musicSource.playOnAwake = false;
 		musicSource.loop = true;
 		
-		bgSource = base.gameObject.AddComponent<AudioSource>();
+		bgSource = gameObject.AddComponent<AudioSource>();
 		bgSource.volume = 0.5f;
 		bgSource.playOnAwake = false;
 		bgSource.loop = true;
 		
-		logSource = base.gameObject.AddComponent<AudioSource>();
+		logSource = gameObject.AddComponent<AudioSource>();
 		logSource.playOnAwake = false;
 		logSource.volume = 1f;
 		
-		bonusSource = base.gameObject.AddComponent<AudioSource>();
+		bonusSource = gameObject.AddComponent<AudioSource>();
 		bonusSource.playOnAwake = false;
 		bonusSource.volume = 1f;
 		
-		comboSource = base.gameObject.AddComponent<AudioSource>();
+		comboSource = gameObject.AddComponent<AudioSource>();
 		comboSource.playOnAwake = false;
 		comboSource.volume = 1f;
 		
-		crowdSource = base.gameObject.AddComponent<AudioSource>();
+		crowdSource = gameObject.AddComponent<AudioSource>();
 		crowdSource.playOnAwake = false;
 		crowdSource.volume = 1f;
 		
-		speakerSource = base.gameObject.AddComponent<AudioSource>();
+		speakerSource = gameObject.AddComponent<AudioSource>();
 		speakerSource.playOnAwake = false;
 		speakerSource.volume = 1f;
 		
-		fireworksSource = base.gameObject.AddComponent<AudioSource>();
+		fireworksSource = gameObject.AddComponent<AudioSource>();
 		fireworksSource.playOnAwake = false;
 		fireworksSource.volume = 1f;
 		
-		postSource = base.gameObject.AddComponent<AudioSource>();
+		postSource = gameObject.AddComponent<AudioSource>();
 		postSource.playOnAwake = false;
 		postSource.volume = 1f;
 

@@ -54,8 +54,8 @@ public class FKTarget : MonoBehaviour {
 			piecesRef[n].renderer.material.SetMatrix("_Transform", Matrix4x4.identity);
 			
 			float k = n / count;
-			activationTimes[n] = time + SBS.Math.SBSEasing.EaseNone(k, 0, count * 0.05f, 1);
-			durations[n] = SBS.Math.SBSEasing.EaseNone(k, 0.5f, -0.35f, 1);
+			activationTimes[n] = time + SBSEasing.EaseNone(k, 0, count * 0.05f, 1);
+			durations[n] = SBSEasing.EaseNone(k, 0.5f, -0.35f, 1);
 		}
 		
 		activatingPieces = true;
@@ -96,7 +96,7 @@ public class FKTarget : MonoBehaviour {
 			}
 			
 			k /= durations[n];
-			float val = SBS.Math.SBSEasing.EaseInOutCubic(Mathf.Clamp01(k), 0, 1, 1);
+			float val = SBSEasing.EaseInOutCubic(Mathf.Clamp01(k), 0, 1, 1);
 			
 			piecesRef[n].transform.localScale = new Vector3(val, val, val);
 			
@@ -141,7 +141,7 @@ public class FKTarget : MonoBehaviour {
 			
 			k /= durations[n];
 			// Tint eases from 3 down to 0.7 (3 - 2.3).
-			float val = SBS.Math.SBSEasing.EaseOutQuad(Mathf.Clamp01(k), 3, -2.3f, 1);
+			float val = SBSEasing.EaseOutQuad(Mathf.Clamp01(k), 3, -2.3f, 1);
 
 			piecesRef[n].renderer.material.SetColor("_TintColor", new Color(val, val, val, val));
 		
