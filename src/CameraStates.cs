@@ -169,10 +169,10 @@ public class CameraStates : MonoBehaviour
             followTarget += followSource;
         }
 
-        // Holds as a magnitude despite its name. The camera is pulled sideways only by the excess
-        // past followMaxLateralDistanceFromDoor, keeping its sign.
-        float lateralSign = Mathf.Abs(localDisFromDoor.x);
-        if (lateralSign > followMaxLateralDistanceFromDoor)
+        // The camera is pulled sideways only by the excess past followMaxLateralDistanceFromDoor,
+        // keeping its sign.
+        float lateralDistance = Mathf.Abs(localDisFromDoor.x);
+        if (lateralDistance > followMaxLateralDistanceFromDoor)
         {
             followTarget -= followSource;
             followSource += localToWorld.xAxis * (localDisFromDoor.x >= 0 ? localDisFromDoor.x - followMaxLateralDistanceFromDoor : localDisFromDoor.x + followMaxLateralDistanceFromDoor);

@@ -125,9 +125,9 @@ public class FKBall : MonoBehaviour
     /// <summary>
     /// The 65% share of the kick is spread over this many physics steps.
     /// </summary>
-    protected int totFrameToAppyForce = 15;
+    protected int totFrameToApplyForce = 15;
     /// <summary>
-    /// -1 means no kick force is pending; 0 to totFrameToAppyForce counts the steps applied so far.
+    /// -1 means no kick force is pending; 0 to totFrameToApplyForce counts the steps applied so far.
     /// </summary>
     protected int currentFrameForce = -1;
 
@@ -153,7 +153,7 @@ public class FKBall : MonoBehaviour
         rigidbody.AddForce(shootDir * 0.35f, ForceMode.Impulse);
         // Dividing by the total time of the force steps means that, over those steps, the force
         // adds up to 65% of the kick. With 0.02 s steps and 15 of them, 75 * 0.65 / 0.3 = 162.5.
-        kickForce = shootDir * 0.65f / (Time.fixedDeltaTime * totFrameToAppyForce);
+        kickForce = shootDir * 0.65f / (Time.fixedDeltaTime * totFrameToApplyForce);
         currentFrameForce = 0;
 		windforce = kickData.windForce;
         
@@ -393,9 +393,9 @@ public class FKBall : MonoBehaviour
             // spin.
             rigidbody.AddForceAtPosition(kickForce, transform.TransformPoint(Vector3.forward * -0.05f), ForceMode.Force);
             currentFrameForce++;
-            // Counts from 0 up to totFrameToAppyForce, so the force is applied totFrameToAppyForce
+            // Counts from 0 up to totFrameToApplyForce, so the force is applied totFrameToApplyForce
             // times.
-            if(currentFrameForce >= totFrameToAppyForce)
+            if(currentFrameForce >= totFrameToApplyForce)
                 currentFrameForce = -1;
         }
 
@@ -404,10 +404,10 @@ public class FKBall : MonoBehaviour
             Vector3 curPos = transform.position;
             Vector3 movement = curPos - prevPos;
             float movMag = movement.magnitude;
-			float m_ballRadius = 0.16f;
+			float ballRadius = 0.16f;
             // Sweeps a sphere of the ball's size from the last position to the current one, so
             // fast balls cannot pass through thin targets between steps.
-            RaycastHit[] hits = Physics.SphereCastAll(prevPos, m_ballRadius, movement, movMag, targetsMask);
+            RaycastHit[] hits = Physics.SphereCastAll(prevPos, ballRadius, movement, movMag, targetsMask);
                                         
             if (hits.Length > 0)
             {

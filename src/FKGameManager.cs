@@ -32,7 +32,7 @@ public class FKGameManager : MonoBehaviour {
 	protected bool repeatShot;
 	protected bool firstShot = true;
 	
-	protected FKBall.KickData lastKickdata;
+	protected FKBall.KickData lastKickData;
 	
 	protected float gameplayTime = 0f;
 	
@@ -88,7 +88,7 @@ public class FKGameManager : MonoBehaviour {
 	}
 	public FKBall.KickData LastKickData{
 		get{
-			return lastKickdata;
+			return lastKickData;
 		}
 	}
 	public float GameplayTime{
@@ -368,14 +368,14 @@ public class FKGameManager : MonoBehaviour {
 	}
 	
 	private void UpdateSession(){
-		string indx;
+		string sessionString;
 		if(gameType != GameTypes.Infinite){
-			indx = currentSessionShot + "/" + sessionShots.Length;
+			sessionString = currentSessionShot + "/" + sessionShots.Length;
 		}
 		else {
-			indx = "" + currentSessionShot;
+			sessionString = "" + currentSessionShot;
 		}
-		interfaces.SendMessage("UpdateSession", indx);
+		interfaces.SendMessage("UpdateSession", sessionString);
 	}
 	
 	private void UpdateCombo(int _comboCounter){
@@ -575,7 +575,7 @@ public class FKGameManager : MonoBehaviour {
 		
 		axis = (Quaternion.Euler(angleXZ, 0f, 0f) * axis);
 		kickData.windForce = axis * windSpeed * invDirection;
-		lastKickdata = kickData;
+		lastKickData = kickData;
 		LevelRoot.Instance.BroadcastMessage("OnKick", kickData);
 	}
 	

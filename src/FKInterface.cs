@@ -657,24 +657,24 @@ public class FKInterface : FiniteStateMachine
 		State = state;
 	}
 	
-    void StretchButton(string txt, MovieClip mc, int textFieldLenght)
+    void StretchButton(string txt, MovieClip mc, int textFieldLength)
     {
         MovieClip mcBtnRightUp = mc.getChildByName<MovieClip>("mcButtonSmallRightUp");
         MovieClip mcBtnLeftUp = mc.getChildByName<MovieClip>("mcButtonSmallLeftUp");
         MovieClip mcBtnFillUp = mc.getChildByName<MovieClip>("mcButtonSmallFillUp");
         
-        // The fill is scaled so its width matches textFieldLenght. The end caps then sit on each
+        // The fill is scaled so its width matches textFieldLength. The end caps then sit on each
         // side, overlapping it by 1 pixel.
-        mcBtnFillUp.scaleX = textFieldLenght / mcBtnFillUp.width;
+        mcBtnFillUp.scaleX = textFieldLength / mcBtnFillUp.width;
         mcBtnRightUp.x = mcBtnFillUp.x + mcBtnFillUp.width * 0.5f - 1;
 		mcBtnLeftUp.x = mcBtnFillUp.x - mcBtnLeftUp.width - mcBtnFillUp.width * 0.5f + 1;
-        mcBtnFillUp.x -= textFieldLenght * 0.5f;
+        mcBtnFillUp.x -= textFieldLength * 0.5f;
         
         TextField tfLabel = mc.getChildByName<TextField> ("tfLabel");
         
         tfLabel.text = txt;
         tfLabel.x = mcBtnLeftUp.x;
-        tfLabel.width = textFieldLenght;
+        tfLabel.width = textFieldLength;
         mc.gotoAndStop("up");
     }
     

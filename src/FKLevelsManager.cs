@@ -183,8 +183,8 @@ public class FKLevelsManager : MonoBehaviour {
 
         protected FKLevelsManager levelsManager;
 		
-		public LevelSetup(TargetShapes _targetShape, float _speed, int[] _shapePos,  DistanceTypes _distancetype, StartAngles _angles,
-                          int[] _startShootAngles, int[] _winds, FKLevelsManager _LevelsManager)
+		public LevelSetup(TargetShapes _targetShape, float _speed, int[] _shapePos,  DistanceTypes _distanceType, StartAngles _angles,
+                          int[] _startShootAngles, int[] _winds, FKLevelsManager _levelsManager)
 		{
 			// set the target shape
 			targetShape = _targetShape;
@@ -192,12 +192,12 @@ public class FKLevelsManager : MonoBehaviour {
 			// fill in the target pos array
 			shapePos = _shapePos;
 
-            distanceType = _distancetype;
+            distanceType = _distanceType;
             
 			angles = _angles.angles;
             winds = _winds;
 
-            levelsManager = _LevelsManager;
+            levelsManager = _levelsManager;
 
             startShootAngles = _startShootAngles;
             speed = _speed;
@@ -270,12 +270,12 @@ public class FKLevelsManager : MonoBehaviour {
 
 			// set the ball start position
             
-            int slot_to_use = angles[Random.Range(0, angles.Length)];
+            int slotToUse = angles[Random.Range(0, angles.Length)];
             
             // Slot numbers in the level table are 1-based (1 to 5), while the position arrays are
             // 0-based. Each distance array must therefore hold at least as many transforms as the
             // largest slot used for that distance.
-            startPosition = anglesSlots[slot_to_use - 1].position;
+            startPosition = anglesSlots[slotToUse - 1].position;
             
             // Keeps only the ground-plane position of the slot, so the height of the scene
             // transform does not leak into the ball start.

@@ -344,20 +344,20 @@ public class FKSoundsManager : MonoBehaviour
 	
 	void Update()
 	{
-		float td = TimeManager.Instance.MasterSource.DeltaTime;
+		float deltaTime = TimeManager.Instance.MasterSource.DeltaTime;
 		if(fadeIntro)
 		{
 			// Fades at 0.29 volume per second. Starting from 1, silence arrives after about 3.4
 			// seconds, and the source is then stopped.
-			float fx = musicSource.volume - (td * 0.29f);
-			if(fx <= 0)
+			float volume = musicSource.volume - (deltaTime * 0.29f);
+			if(volume <= 0)
 			{
-				fx = 0;
+				volume = 0;
 				fadeIntro = false;
 				StopMusicSource();
 			}
 			
-			musicSource.volume = fx;
+			musicSource.volume = volume;
 		}
 		
 		// if its not playing
