@@ -600,7 +600,7 @@ public class FKInterface : FiniteStateMachine
         // power.
         mcArrowGh.y = mcArrowPower.y - 2;
         // Turns the power arrow's y back into a 0..100 charge on the ghost track. For y 404: 100 -
-        // (404 + 3 - 313) * 100 / 174, about 46. Line 578 then gives x = 650 - 46 * 34 / 100,
+        // (404 + 3 - 313) * 100 / 174, about 46. The next line then gives x = 650 - 46 * 34 / 100,
         // about 634.4.
         float charge = 100 - (mcArrowPower.y + 3 - arrowGhStopY) * 100f / (arrowGhStartY - arrowGhStopY); 
 		mcArrowGh.x = arrowGhStartX - (charge * (arrowGhStartX - arrowGhStopX)) / 100f;
